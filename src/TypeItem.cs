@@ -1,0 +1,7 @@
+public enum TypeItem
+{
+	/// <summary>
+	/// None is 0, so unassigned TypeItem fields and array slots read as None.
+	/// </summary>
+	None, Glue,Iec,Electric,Obstruct,Barrier
+}

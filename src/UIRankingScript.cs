@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using UnityEngine;
+using CielaSpike;
+
+using NorriLix;
+
+using Parse;
+
+/// <summary>
+/// Holds the ranking UI's SubRank entries, assigned in the Inspector.
+/// </summary>
+public class UIRankingScript : MonoBehaviour {
+	public List<SubRank> listSubRank;
+
+
+}
