@@ -45,7 +45,7 @@ public static class ImageExtensions
 
 	}
 		
-	public static Sprite ConvertToSpr(Texture2D _texture)
+	public static Sprite ConvertToSpr(this Texture2D _texture)
 	{
 		sprite = null;
 		

@@ -3,5 +3,5 @@ public enum TypeItem
 	/// <summary>
 	/// None is 0, so unassigned TypeItem fields and array slots read as None.
 	/// </summary>
-	None, Glue,Iec,Electric,Obstruct,Barrier
+	None, Default = None, Glue,Iec,Electric,Obstruct,Barrier
 }
