@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using SocketIO;
 using UnityEngine;
@@ -35,8 +37,7 @@ public sealed class TestServer : IDisposable
 
 	public TestServer(params string[] settings)
 	{
-		string dir = AppContext.BaseDirectory;
-		while (!Directory.Exists(Path.Combine(dir, "stubs", "server"))) dir = Path.GetDirectoryName(dir);
+		string dir = typeof(TestServer).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "RepoRoot").Value;
 		var info = new ProcessStartInfo("node", Path.Combine(dir, "stubs", "server", "server.js") + " 0") { RedirectStandardOutput = true };
 		foreach (string s in settings) info.Environment[s.Split('=')[0]] = s.Split('=')[1];
 		process = Process.Start(info);

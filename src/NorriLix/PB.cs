@@ -14,7 +14,7 @@ namespace NorriLix
 			if (started)
 				return;
 			started = true;
-			ParseClient.Initialize("norrilix-app-id", "norrilix-dotnet-key");
+			ParseClient.Initialize("app-id", "dotnet-key");
 		}
 	}
 }
