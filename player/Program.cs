@@ -138,6 +138,8 @@ public static class Program
 			s.Append("  image  " + i.name + ": " + i.sprite.name + "\n");
 		foreach (Button b in UnityEngine.Object.FindObjectsOfType<Button>().Where(b => OnScreen(b) && b.interactable))
 			s.Append("  button " + b.name + "\n");
+		foreach (GUIText t in UnityEngine.Object.FindObjectsOfType<GUIText>().Where(t => OnScreen(t) && t.enabled))
+			s.Append("  text   " + t.name + ": " + t.text + "\n");
 		foreach (string label in GUI.Shown)
 			s.Append("  gui    " + label + "\n");
 		return s.ToString();

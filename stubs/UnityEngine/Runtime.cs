@@ -77,7 +77,7 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		/// The game's servers are on this machine, so the network counts as reachable.
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
-		public static string persistentDataPath { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "racing-game");
+		public static string persistentDataPath { get; set; } = Path.Combine(Environment.GetEnvironmentVariable("HOME") ?? Path.GetTempPath(), ".racing-game");
 
 		public static void LoadLevel(string name) { Engine.RequestLoad(name); }
 		public static void LoadLevel(int index) { Engine.RequestLoad(index); }
