@@ -22,6 +22,7 @@ public class ParseSubmit : Singleton<ParseSubmit> {
 		_parameter["uid"] = _clientData.uid;
 		_parameter["network"] = "Facebook";
 		_parameter["first_name"] = _clientData.userName;
+		_parameter["last_name"] = string.Empty;
 		StartCoroutine(ParseSubmmitScore(_clientData.uid,_parameter));
 	}
 
