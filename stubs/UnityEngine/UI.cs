@@ -91,4 +91,11 @@ namespace UnityEngine.UI
     }
 
     public class LayoutElement : MonoBehaviour { }
+
+    // A scene part of list contents: stacks its children top-down, `spacing` apart.
+    public class VerticalLayoutGroup : MonoBehaviour
+    {
+        public float spacing = 60;
+        void LateUpdate() { int i = 0; foreach (Transform child in transform) child.localPosition = new Vector3(0, -spacing * i++, 0); }
+    }
 }
