@@ -110,24 +110,24 @@ public class SampleTests
 	public void HeroInTheWaterSplashesHidesHealthStopsCameraAndReloads()
 	{
 		TestGame.Load("Sample2D");
-		GameObject hero = GameObject.FindWithTag("Player"), health = GameObject.FindWithTag("HealthBar");
+		GameObject hero = GameObject.FindGameObjectWithTag("Player"), health = GameObject.FindGameObjectWithTag("HealthBar");
 		Program.Run("hold LeftArrow");
 		TestGame.Run(1);
 		Assert.Equal(hero.transform.position + Vector3.up, health.transform.position);
 		TestGame.RunUntil(() => hero == null, 5);
-		Assert.Equal((false, false), (health.activeSelf, GameObject.FindWithTag("MainCamera").GetComponent<CameraFollow>().enabled));
+		Assert.Equal((false, false), (health.activeSelf, GameObject.FindGameObjectWithTag("MainCamera").GetComponent<CameraFollow>().enabled));
 		Assert.NotNull(GameObject.Find("splash(Clone)"));
 		TestGame.Run(1.9f);
 		Assert.True(health != null);
 		TestGame.Run(0.2f);
-		Assert.True(health == null && GameObject.FindWithTag("HealthBar").activeSelf && GameObject.FindWithTag("Player") != null);
+		Assert.True(health == null && GameObject.FindGameObjectWithTag("HealthBar").activeSelf && GameObject.FindGameObjectWithTag("Player") != null);
 	}
 
 	[Fact]
 	public void PKeyPausesAndResumes()
 	{
 		TestGame.Load("Sample2D");
-		Transform hero = GameObject.FindWithTag("Player").transform;
+		Transform hero = GameObject.FindGameObjectWithTag("Player").transform;
 		Program.Run("key P");
 		TestGame.Run(0.1f);
 		Program.Run("hold RightArrow");

@@ -229,19 +229,14 @@ namespace UnityEngine
 		}
 
 		// ---------- coroutines and Invoke ----------
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
-			var co = new Coroutine { owner = owner, methodName = methodName };
+			var co = new Coroutine { owner = owner };
 			co.stack.Push(routine);
 			coroutines.Add(co);
 			Advance(co);
 			co.frame = Time.frameCount;
 			return co;
-		}
-
-		internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which)
-		{
-			foreach (Coroutine co in coroutines.Where(c => c.owner == (object)owner && which(c)).ToList()) { co.done = true; coroutines.Remove(co); }
 		}
 
 		static void RunCoroutines()
@@ -288,21 +283,13 @@ namespace UnityEngine
 		{
 			invokes.Add(new InvokeCall { owner = owner, method = method, due = Time.time + time, repeat = repeat });
 		}
-		internal static void CancelInvoke(MonoBehaviour owner, string method)
-		{
-			invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-		}
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return invokes.Any(i => i.owner == owner && i.method == method);
-		}
 
 		static void RunInvokes()
 		{
 			foreach (InvokeCall call in invokes.ToList())
 			{
 				if (call.owner == null) { invokes.Remove(call); continue; }
-				if (call.due > Time.time || !invokes.Contains(call)) continue;
+				if (call.due > Time.time) continue;
 				if (call.repeat < 0) invokes.Remove(call); else call.due += Math.Max(call.repeat, 0.0001f);
 				if (call.owner.gameObject.activeInHierarchy) Send(call.owner, call.method);
 			}
@@ -408,18 +395,14 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
-		internal string methodName;
 		internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object wait;
 		internal int frame;
 		internal bool done;
-		internal bool Holds(IEnumerator routine) { return stack.Contains(routine); }
 	}
 
 	public abstract class CustomYieldInstruction : IEnumerator

@@ -30,7 +30,7 @@ namespace UnityEngine
 		static HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
 		static List<KeyValuePair<KeyCode, bool>> queued = new List<KeyValuePair<KeyCode, bool>>();
 		static Dictionary<string, KeyCode[]> buttons = new Dictionary<string, KeyCode[]> {
-			{ "Fire1", new[] { KeyCode.LeftControl, KeyCode.Mouse0 } }, { "Jump", new[] { KeyCode.Space } } };
+			{ "Fire1", new[] { KeyCode.LeftControl, KeyCode.Mouse0 } } };
 
 		public static void Hold(KeyCode key) { queued.Add(new KeyValuePair<KeyCode, bool>(key, true)); }
 		public static void Free(KeyCode key) { queued.Add(new KeyValuePair<KeyCode, bool>(key, false)); }
@@ -55,15 +55,7 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-		public static bool GetButton(string name) { return Array.Exists(buttons[name], held.Contains); }
 		public static bool GetButtonDown(string name) { return Array.Exists(buttons[name], down.Contains); }
-		public static bool GetButtonUp(string name) { return Array.Exists(buttons[name], up.Contains); }
-		public static float GetAxis(string name)
-		{
-			if (name == "Horizontal") return (GetKey(KeyCode.RightArrow) || GetKey(KeyCode.D) ? 1 : 0) - (GetKey(KeyCode.LeftArrow) || GetKey(KeyCode.A) ? 1 : 0);
-			if (name == "Vertical") return (GetKey(KeyCode.UpArrow) || GetKey(KeyCode.W) ? 1 : 0) - (GetKey(KeyCode.DownArrow) || GetKey(KeyCode.S) ? 1 : 0);
-			return 0;
-		}
 	}
 
 	public enum RuntimePlatform { LinuxPlayer, Android, OSXWebPlayer, WindowsWebPlayer }
@@ -118,12 +110,8 @@ namespace UnityEngine
 
 		public static bool HasKey(string key) { return Read().ContainsKey(key); }
 		public static void SetInt(string key, int value) { Set(key, value.ToString()); }
-		public static int GetInt(string key, int defaultValue = 0) { string v; return Read().TryGetValue(key, out v) ? int.Parse(v) : defaultValue; }
-		public static void SetString(string key, string value) { Set(key, value); }
-		public static string GetString(string key, string defaultValue = "") { string v; return Read().TryGetValue(key, out v) ? v : defaultValue; }
 		public static void DeleteKey(string key) { var prefs = Read(); prefs.Remove(key); Write(prefs); }
 		public static void DeleteAll() { Write(new Dictionary<string, string>()); }
-		public static void Save() { }
 	}
 
 	public class TextAsset : Object
