@@ -36,6 +36,7 @@ public class CarScript : MonoBehaviour
     RCCAICarController aiCarControl;
     RCCAIWaypointsContainer waypointsContainer;
     BalloonScript balloon;
+    Coroutine barrierRoutine;
     public bool isForward;
 
     /// <summary>
@@ -71,7 +72,7 @@ public class CarScript : MonoBehaviour
 
     void Update()
     {
-        if (isAIControl && typeItem != TypeItem.None && !Singleton<HostGamePlayController>.Instance.isEndGame)
+        if (isAIControl && typeItem != TypeItem.None && !Singleton<HostGamePlayController>.Instance.isEndGame && !IsInvoking("UseItem"))
         {
             Invoke("UseItem", UnityEngine.Random.Range(2, 10));
         }
@@ -243,7 +244,9 @@ public class CarScript : MonoBehaviour
                 isBarrier = true;
                 CreateEff(cfxBarrier, 10f);
                 countEffTimeSec = 0;
-                StartCoroutine(CountEffectBarrier(10f));
+                if (barrierRoutine != null)
+                    StopCoroutine(barrierRoutine);
+                barrierRoutine = StartCoroutine(CountEffectBarrier(10f));
                 Singleton<SFXController>.Instance.BarrierSFX();
 
                 break;
@@ -401,7 +404,7 @@ public class CarScript : MonoBehaviour
     /// </summary>
     IEnumerator CountEffectKillEngine(float _waitTime)
     {
-        CreateEff(cfxIce, 0.5f);
+        CreateEff(cfxElec, 0.5f);
         float _counttime = 0;
         float _countEff = 0;
         while (_counttime < _waitTime)

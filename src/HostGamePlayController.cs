@@ -212,7 +212,9 @@ public class HostGamePlayController : Singleton<HostGamePlayController>
 			// Hands every player car to AI once the race ends.
 			carScript.AIControl();
 		}
-        HostController.Instance.SendShowScore(carList);
+		if(!IsLocal){
+			HostController.Instance.SendShowScore(carList);
+		}
 		
 	}
 

@@ -122,7 +122,7 @@ public class HostLobbyController : Singleton<HostLobbyController>
 		if (uidList.Count == HostParseController.Instance.maxPlayer) {
 			if(!readyUidList.Contains(tempClientData.uid)){
 				StartCountDown();
-				readyUidList.Add(tempClientData.uid);
+				readyUidList.AddRange(uidList);
 			}
 		} else {	
 			changeText = ("Connected! Current Player = "+uidList.Count);

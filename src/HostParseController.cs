@@ -108,7 +108,7 @@ public class HostParseController : Singleton<HostParseController>
 			IEnumerable<ParseObject>dataList = null;
 			var task = query.FindAsync().ContinueWith(t =>
 			                                          {
-				if (t.IsCompleted) {
+				if (!t.IsFaulted) {
 
 					dataList = t.Result;
 				}
@@ -117,8 +117,8 @@ public class HostParseController : Singleton<HostParseController>
 			while(!task.IsCompleted){
 				yield return null;
 			}
+			int _cnt = 0;
 			if (dataList != null) {
-				int _cnt = 0;
 				foreach (ParseObject data in dataList) {
 					if (!data.ContainsKey ("image")) {
 						Debug.LogError("!ContainsKey");
@@ -132,10 +132,13 @@ public class HostParseController : Singleton<HostParseController>
 					_cnt++;
 				}
 			}
+			// Slots with no image row, or all of them when the query fails, get the placeholder.
+			for (; _cnt < limitAds; _cnt++) {
+				trackAds[_cnt] = TextureDummy;
+			}
 		}
 		for(int trackNumber = 1; trackNumber <= 3; trackNumber ++){
-			// Loops forever if a track returns fewer than four images, since those slots stay
-			// null.
+			// Waits until every image download has filled its slot.
 			while (dicAdsTrack[trackNumber].Contains(null)) {
 				yield return null;
 			}
@@ -159,6 +162,7 @@ public class HostParseController : Singleton<HostParseController>
 			// Failed downloads get the placeholder so the wait above can finish.
 			dicAdsTrack[_track][_index] = TextureDummy;
 		}
+		www.Dispose();
 	}
 
 	public void UpdateSession(HostParseCallbackHandle callback){

@@ -38,7 +38,7 @@ public class ParseSubmit : Singleton<ParseSubmit> {
 			ParseException parseEx = task.Exception.InnerExceptions[0] as ParseException;
 			// ObjectNotFound only means there is no row yet, so a new one is created. Any other
 			// failure drops the submit.
-			if(parseEx.Code != ParseException.ErrorCode.ObjectNotFound)
+			if(parseEx == null || parseEx.Code != ParseException.ErrorCode.ObjectNotFound)
 				yield break;
 		}else{
 			_parseObj = task.Result;
@@ -61,6 +61,9 @@ public class ParseSubmit : Singleton<ParseSubmit> {
 		save = _parseObj.SaveAsync ();		
 		while (save != null && !save.IsCompleted)
 			yield return null; 		
-		Debug.Log (" Finished!");
+		if (save.IsFaulted)
+			Debug.LogError (save.Exception);
+		else
+			Debug.Log (" Finished!");
 	}
 }

@@ -104,6 +104,8 @@ public class TopWorldPanel : MonoBehaviour {
 		Debug.Log("ImgUrl: " + GetPictureUrl(www.text));
 
 		string url = GetPictureUrl(www.text);
+		if(url == null)
+			yield break;
 		WWW wwwUrl = new WWW(url);
 		yield return wwwUrl;
 
@@ -113,6 +115,8 @@ public class TopWorldPanel : MonoBehaviour {
 	private string GetPictureUrl(string response)
 	{
 		var jsonDic = Facebook.MiniJSON.Json.Deserialize(response) as Dictionary<string, object>;
+		if(jsonDic == null || !jsonDic.ContainsKey("data"))
+			return null;
 		var data = (Dictionary<string, object>)jsonDic ["data"];
 		object imgUrl = null;
 		if(data.TryGetValue("url", out imgUrl)) {

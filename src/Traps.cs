@@ -54,6 +54,7 @@ public class Traps : MonoBehaviour {
 				break;
 			}
 			// One hit uses up the trap, even if another car enters during the short delay.
+			onSetTraps = false;
 			Object.Destroy(this.gameObject, 0.1f);
 		}
 	}

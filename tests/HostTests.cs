@@ -60,6 +60,29 @@ public class HostTests
 		TestGame.RunUntil(() => Application.loadedLevelName == "HostLockerRoom");
 		Assert.All(new[] { 1, 2, 3 }, n => Assert.Equal(4, HostParseController.Instance.dicAdsTrack[n].Count(t => t != null)));
 		Assert.NotNull(GameObject.Find("SocketIO"));
+
+		// A newest ad row with no image, then a backend that is gone: the empty slots get the placeholder.
+		string shared = Environment.GetEnvironmentVariable("PARSE_SERVER");
+		using (var own = new TestServer())
+		{
+			Environment.SetEnvironmentVariable("PARSE_SERVER", own.Url + "/parse/");
+			try
+			{
+				var row = new ParseObject("TrackTwoAds");
+				row["title"] = "no image";
+				row.SaveAsync().Wait();
+				TestGame.Load("HostInit");
+				TestGame.RunUntil(() => Application.loadedLevelName == "HostLockerRoom");
+				HostParseController ads = HostParseController.Instance;
+				Assert.Equal(new[] { false, false, false, true }, ads.dicAdsTrack[2].Select(t => t == ads.TextureDummy));
+				own.Dispose();
+				TestGame.Load("HostInit");
+				TestGame.RunUntil(() => Application.loadedLevelName == "HostLockerRoom");
+				ads = HostParseController.Instance;
+				Assert.All(new[] { 1, 2, 3 }, n => Assert.All(ads.dicAdsTrack[n], t => Assert.Same(ads.TextureDummy, t)));
+			}
+			finally { Environment.SetEnvironmentVariable("PARSE_SERVER", shared); }
+		}
 	}
 
 	[Fact]
@@ -248,6 +271,9 @@ public class HostTests
 		Assert.Equal(TypeItem.Iec, dropper.typeItem);
 		TestGame.Run(9);
 		Assert.Equal(TypeItem.None, dropper.typeItem);
+		dropper.GetItem(TypeItem.Glue);
+		TestGame.Run(1.5f);
+		Assert.Equal(TypeItem.Glue, dropper.typeItem);
 	}
 
 	[Fact]

@@ -178,7 +178,9 @@ namespace UnityEngine
 			return Engine.StartCoroutine(this, (IEnumerator)Engine.Call(this, methodName, value));
 		}
 
+		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(routine); }
 		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1); }
+		public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
 
 		public static void print(object message) { Debug.Log(message); }

@@ -239,6 +239,12 @@ namespace UnityEngine
 			return co;
 		}
 
+		internal static void StopCoroutine(Coroutine co)
+		{
+			co.done = true;
+			coroutines.Remove(co);
+		}
+
 		static void RunCoroutines()
 		{
 			foreach (Coroutine co in coroutines.ToList())
@@ -282,6 +288,11 @@ namespace UnityEngine
 		internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
 		{
 			invokes.Add(new InvokeCall { owner = owner, method = method, due = Time.time + time, repeat = repeat });
+		}
+
+		internal static bool IsInvoking(MonoBehaviour owner, string method)
+		{
+			return invokes.Any(c => c.owner == owner && c.method == method);
 		}
 
 		static void RunInvokes()

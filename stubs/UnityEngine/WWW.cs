@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient client = new HttpClient();
         readonly Task task;
@@ -37,6 +37,7 @@ namespace UnityEngine
         public string error => isDone ? err : null;
         public byte[] bytes => isDone ? data ?? new byte[0] : new byte[0];
         public string text => Encoding.UTF8.GetString(bytes);
+        public void Dispose() { data = null; }
 
         // A new texture on every call; bytes that are not a PNG give an 8x8 red placeholder.
         public Texture2D texture
