@@ -85,6 +85,7 @@ public class ChatPanelManager : Singleton<ChatPanelManager>
             while (activeChatMsgList.Count > 0)
             {
                 activeChatMsgList[0].transform.SetParent(inActiveParent.transform);
+                chatMsgList.Add(activeChatMsgList[0]);
                 activeChatMsgList.RemoveAt(0);
             }
         }
@@ -97,8 +98,8 @@ public class ChatPanelManager : Singleton<ChatPanelManager>
     }
 
     /// <summary>
-    /// Takes a row from chatMsgList if there is one, otherwise instantiates one under the content,
-    /// and records it as active.
+    /// Takes a row from chatMsgList if there is one, otherwise instantiates one, puts it under the
+    /// content and records it as active.
     /// </summary>
     ChatMessageScript GetChatCo()
     {
@@ -111,8 +112,8 @@ public class ChatPanelManager : Singleton<ChatPanelManager>
         else
         {
             chat = Instantiate(chatMsgPF) as ChatMessageScript;
-            chat.transform.SetParent(contentRectTrf.transform, false);
         }
+        chat.transform.SetParent(contentRectTrf.transform, false);
 
         activeChatMsgList.Add(chat);
 

@@ -85,6 +85,13 @@ public class ClientCarController : MonoBehaviour {
 	/// string is cleared so it is handled once.
 	/// </summary>
 	void Update() {
+		if(!string.IsNullOrEmpty(gameOverString)) {
+			Debug.Log("-------------UpdategameOverString");
+			isGameOver = true;
+			ClientSkillButtonScript.Instance.itemImg.color = Color.clear;
+			rectTrfBlock.localPosition = Vector3.zero;
+			gameOverString = string.Empty;
+		}
 		if(!string.IsNullOrEmpty(scoreString)) {
 			Debug.Log("-------------UpdatescoreString");
 			// int.Parse throws on a non-numeric score string, and the string then stays set, so
@@ -92,13 +99,6 @@ public class ClientCarController : MonoBehaviour {
 			score = int.Parse(scoreString); 
 			ShowScore();
 			scoreString = string.Empty;
-		}
-		if(!string.IsNullOrEmpty(gameOverString)) {
-			Debug.Log("-------------UpdategameOverString");
-			isGameOver = true;
-			ClientSkillButtonScript.Instance.itemImg.color = Color.clear;
-			rectTrfBlock.localPosition = Vector3.zero;
-			gameOverString = string.Empty;
 		}
 	}
 
@@ -114,8 +114,8 @@ public class ClientCarController : MonoBehaviour {
 	}
 	private void ShowScore(){
 		Debug.Log("-------------ShowScore");
-		// The result panel opens only if game over was applied first, which depends on which
-		// message Update sees first.
+		// The result panel opens only once game over is applied; Update applies it before a score
+		// that arrives in the same frame.
 		if(isGameOver)
 			MobileScore.Instance.ActiveResultPanel(score);
 		MobileScore.Instance.SetUpScore(score);

@@ -130,7 +130,8 @@ public class ClientChatParseController : Singleton<ClientChatParseController> {
 		
 		while (!_task.IsCompleted) yield return null;
 		
-		// FirstAsync faults when no row matches, so this branch also creates the channel.
+		// FirstAsync faults when no row matches, so this branch also creates the channel; after any
+		// other failure the channel name is built the same way but no row is saved.
 		if( !_task.IsFaulted )
 		{
 			var parseObject = _task.Result;
@@ -157,8 +158,13 @@ public class ClientChatParseController : Singleton<ClientChatParseController> {
 			parseObject["userB"] = friendInfo.id;
 			
 			parseObject["channel"] = _channelId;
-			// The save is not awaited, so the channel is cached and returned before it is stored.
-			parseObject.SaveAsync();
+			// The save is awaited, so a later lookup finds the row instead of creating another.
+			ParseException _parseEx = _task.Exception.InnerExceptions[0] as ParseException;
+			if(_parseEx != null && _parseEx.Code == ParseException.ErrorCode.ObjectNotFound)
+			{
+				Task _save = parseObject.SaveAsync();
+				while (!_save.IsCompleted) yield return null;
+			}
 		}
 		SaveFriendIdDic(friendInfo.id, _channelId);
 		if (callback != null) 

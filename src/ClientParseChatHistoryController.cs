@@ -222,12 +222,14 @@ public int GetNotiCountByChannel (string _channel) {
 			{"channel", _channel},
 		};
 
-		Task<string> task = ParseCloud.CallFunctionAsync<string>("getNotificationCount", _params);
+		Task<int> task = ParseCloud.CallFunctionAsync<int>("getNotificationCount", _params);
 		while (!task.IsCompleted) yield return null;
 		
-		// Only failures are logged; the returned count is not stored.
+		// The fetched count replaces the channel's cached one; failures are logged.
 		if (task.IsFaulted)
 			Debug.Log("SetRead IsFaulted: " + task.Exception.ToString());
+		else
+			channelToCountDic[_channel] = task.Result;
 	}
 	
 	/// <summary>
@@ -265,7 +267,10 @@ public int GetNotiCountByChannel (string _channel) {
 		_parseObject.Add ("read", false);
 		_parseObject.Add ("sender", NorriLix.Social.UserID);
 		
-		_parseObject.SaveAsync();
+		_parseObject.SaveAsync().ContinueWith(t => {
+			if (t.IsFaulted)
+				Debug.LogError("SaveHistory IsFaulted: " + t.Exception.ToString());
+		});
 	}
 }
 

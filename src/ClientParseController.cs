@@ -300,5 +300,6 @@ public class ClientParseController : Singleton<ClientParseController>
         {
             carAdsList.Add(www.texture);
         }
+        www.Dispose();
     }
 }

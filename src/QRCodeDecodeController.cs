@@ -102,7 +102,7 @@ public class QRCodeDecodeController : Singleton<QRCodeDecodeController>
         cameraRawImg.rectTransform.rotation = Quaternion.AngleAxis(cameraTexture.videoRotationAngle, Vector3.forward);
 
         if (cameraTexture.videoVerticallyMirrored)
-            cameraRawImg.rectTransform.localScale = Vector2.down;
+            cameraRawImg.rectTransform.localScale = new Vector3(1, -1, 1);
 
         iscameraTexture = true;
         testSizeCamera = "X : " + bgCameraImg.rectTransform.sizeDelta.x + " / Y : " + bgCameraImg.rectTransform.sizeDelta.y;

@@ -67,6 +67,8 @@ public class TitleController : MonoBehaviour {
 			// Blocks a second login tap while the fade runs.
 			loginBT.interactable = false;
 			StartCoroutine(AnimateToLobby());
+		} else {
+			loginBT.gameObject.SetActive(true);
 		}
 	}
 

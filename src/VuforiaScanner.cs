@@ -86,7 +86,7 @@ public class VuforiaScanner : Singleton<VuforiaScanner>
         Debug.Log(string.Format("AutoFocus : {0}", isAutoFocus));
         
         // Frames are decoded only after this flag is set, even if OpenCamera was called earlier.
-        vuforiaCam.enabled = false;
+        vuforiaCam.enabled = isOpen;
         cameraInitialized = true;
     }
 

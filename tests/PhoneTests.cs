@@ -163,6 +163,9 @@ public class PhoneTests : IDisposable
 		Start(C, saved: true);
 		TestGame.RunUntil(() => Scene("Lobby"));
 		Assert.Equal(C, Social.UserID);
+
+		Start("999", saved: true);
+		TestGame.RunUntil(() => On("LoginButton") && !On("Loading"));
 	}
 
 	[Fact]
@@ -302,6 +305,29 @@ public class PhoneTests : IDisposable
 		Assert.Equal(new[] { "Bunmi: hi Anong" }, Lines());
 		TestGame.RunUntil(() => Rows("ChatHistory", "channel", A + ":" + B)[0].Get<bool>("read"));
 
+		// A new unread message is counted on request, a reopened chat reuses its rows, and a failed save is reported.
+		ClientParseChatHistoryController history = ClientParseChatHistoryController.Instance;
+		Message(A + ":" + B, B, "again").Wait();
+		history.GetNotiCount(A + ":" + B, B);
+		TestGame.RunUntil(() => history.GetNotiCountByChannel(A + ":" + B) == 1);
+		Tap("ChatCloseButton");
+		Row("Bunmi").chatBT.onClick.Invoke();
+		TestGame.RunUntil(() => On("SendButton") && !On("Loading"));
+		Assert.Equal(new[] { "Bunmi: hi Anong" }, Lines());
+		Assert.Empty(ChatPanelManager.Instance.inActiveParent.GetComponentsInChildren<ChatMessageScript>(true));
+		string shared = Environment.GetEnvironmentVariable("PARSE_SERVER");
+		using (var gone = new TestServer()) Environment.SetEnvironmentVariable("PARSE_SERVER", gone.Url + "/parse/");
+		TextWriter old = Console.Out;
+		var log = new StringWriter();
+		Console.SetOut(log);
+		try
+		{
+			Program.Run("type ChatInput lost");
+			Tap("SendButton");
+			TestGame.RunUntil(() => log.ToString().Contains("SaveHistory IsFaulted"));
+		}
+		finally { Console.SetOut(old); Environment.SetEnvironmentVariable("PARSE_SERVER", shared); }
+
 		Row("Chai").chatBT.onClick.Invoke();
 		TestGame.RunUntil(() => Rows("Chat", "channel", A + ":" + C).Count == 1);
 		Assert.Single(Rows("Chat", "userA", B));
@@ -419,6 +445,17 @@ public class PhoneTests : IDisposable
 		Tap("ShareButton");
 		TestGame.RunUntil(() => Scene("Lobby"));
 		Assert.False(On("PopupOkButton"));
+
+		// Game over and the final score handled in one frame still open the result.
+		TestGame.RunUntil(() => On("PlayButton"));
+		Join(host, 2);
+		host.Socket.Emit("broadcastchangescene", J("scene", "Mobile"));
+		TestGame.RunUntil(() => Scene("Mobile"));
+		TestGame.Run(0.1f);
+		host.Socket.Emit("broadcastgameover");
+		host.Socket.Emit("broadcastscore", J(A, "20"));
+		System.Threading.Thread.Sleep(500);
+		TestGame.RunUntil(() => On("EndGame"));
 	}
 
 	[Fact]
