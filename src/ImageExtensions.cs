@@ -99,7 +99,7 @@ public static class ImageExtensions
 		{
 			float sizeX = _texture.width;
 			float sizeY = _texture.height;
-			if (sizeX>sizeY&&sizeX>imgSizeMax)
+			if (sizeX>sizeY)
 			{
 				int sizeXX =imgSizeMax;
 				int sizeYY =  Mathf.FloorToInt(sizeY/sizeX*sizeXX);
@@ -107,7 +107,7 @@ public static class ImageExtensions
 				TextureScale.Bilinear(_texture,sizeXX,sizeYY);
 				
 			}
-			else if (sizeY>sizeX&&sizeY>imgSizeMax)
+			else if (sizeY>sizeX)
 			{
 				int sizeYY = imgSizeMax;
 				int sizeXX =  Mathf.FloorToInt(sizeX/sizeY*sizeYY);
@@ -134,7 +134,7 @@ public static class ImageExtensions
 		{
 			float sizeX = _texture.width;
 			float sizeY = _texture.height;
-			if (sizeX>sizeY&&sizeX>imgSizeMax)
+			if (sizeX>sizeY)
 			{
 				int sizeXX =imgSizeMax;
 				int sizeYY =  Mathf.FloorToInt(sizeY/sizeX*sizeXX);
@@ -142,7 +142,7 @@ public static class ImageExtensions
 				TextureScale.Bilinear(_texture,sizeXX,sizeYY);
 				
 			}
-			else if (sizeY>sizeX&&sizeY>imgSizeMax)
+			else if (sizeY>sizeX)
 			{
 				int sizeYY = imgSizeMax;
 				int sizeXX =  Mathf.FloorToInt(sizeX/sizeY*sizeYY);
@@ -265,7 +265,7 @@ static private Color getPixel(Texture2D tex, float x, float y) {
 		int newY = (int) Mathf.Floor(y);
 		
 		// Coordinates below zero or past the size return Color.clear instead of being read.
-		if (newX > tex.width || newX < 0 || newY > tex.height || newY < 0) {
+		if (newX >= tex.width || newX < 0 || newY >= tex.height || newY < 0) {
 			newCol = Color.clear;			
 		} else {
 			newCol = tex.GetPixel(newX, newY);

@@ -43,7 +43,7 @@ public class TestSocketIO : MonoBehaviour
 		JSONObject j2 = new JSONObject(JSONObject.Type.STRING);
 		j2.Add("accx");
 		yield return new WaitForSeconds (2);
-		socket.Emit("exe",j);
+		socket.Emit("exe",j2);
 		yield return null;
 		socket.Emit("beep");
 

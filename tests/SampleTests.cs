@@ -40,17 +40,25 @@ public class SampleTests
 	[Fact]
 	public void SocketPanelSendsItsTimedSequenceAndLogsTheAnswers()
 	{
+		int accx = 0;
 		string log = Logged(w =>
 		{
 			TestGame.Load("SocketTest");
-			// The sequence runs on game time: hold it at 0 until the socket is open.
-			for (int i = 0; i < 3000 && !w.ToString().Contains("Open received"); i++) { Engine.Step(0); System.Threading.Thread.Sleep(5); }
+			var peer = new GameObject("Peer").AddComponent<SocketIO.SocketIOComponent>();
+			peer.url = TestServer.Shared.Url;
+			bool open = false;
+			peer.On("connect", e => open = true);
+			peer.On("accx", e => accx++);
+			peer.Connect();
+			// The sequence runs on game time: hold it at 0 until both sockets are open.
+			for (int i = 0; i < 3000 && !(open && w.ToString().Contains("Open received")); i++) { Engine.Step(0); System.Threading.Thread.Sleep(5); }
 			TestGame.RunUntil(() => Count(w.ToString(), "Boop received: boop") == 3);
 			Assert.True(Time.time > 6);
 			TestGame.Run(0.5f);
 		});
-		Assert.Equal((2, 3), (Count(log, "Boop received: acc {\"this\""), Count(log, "Boop received: boop {\"this\"")));
-		Assert.Equal(5, Regex.Matches(log, "THIS: [^#]+#").Count);
+		Assert.Equal((1, 3), (Count(log, "Boop received: acc {\"this\""), Count(log, "Boop received: boop {\"this\"")));
+		Assert.Equal(4, Regex.Matches(log, "THIS: [^#]+#").Count);
+		Assert.Equal(1, accx);
 	}
 
 	static Rocket[] Rockets() { return UnityEngine.Object.FindObjectsOfType<Rocket>(); }
