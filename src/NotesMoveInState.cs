@@ -6,6 +6,6 @@ using UnityEngine;
 public class NotesMoveInState : StateMachineBehaviour {
 	// OnStateExit is called when a transition ends and the state machine finishes evaluating this state
 	override public void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
-		((Notes)Singleton<Notes>.Instance).Hide();
+		Singleton<Notes>.Instance.Hide();
 	}
 }

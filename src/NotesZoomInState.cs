@@ -6,8 +6,8 @@ using UnityEngine;
 public class NotesZoomInState : StateMachineBehaviour {
 	// OnStateExit is called when a transition ends and the state machine finishes evaluating this state
 	override public void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
-		((Notes)Singleton<Notes>.Instance).Hide();
+		Singleton<Notes>.Instance.Hide();
 
-        ((HostGamePlayController)Singleton<HostGamePlayController>.Instance).ShowUIResult();
+        Singleton<HostGamePlayController>.Instance.ShowUIResult();
 	}
 }

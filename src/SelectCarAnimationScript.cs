@@ -6,6 +6,6 @@ using UnityEngine;
 public class SelectCarAnimationScript : StateMachineBehaviour {
 	// OnStateEnter is called when a transition starts and the state machine starts to evaluate this state
 	override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
-		((LobbyController)Singleton<LobbyController>.Instance).ShowSelectCar();
+		Singleton<LobbyController>.Instance.ShowSelectCar();
 	}
 }

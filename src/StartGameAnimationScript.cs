@@ -7,7 +7,7 @@ using UnityEngine;
 public class StartGameAnimationScript : StateMachineBehaviour {
 	// OnStateEnter is called when a transition starts and the state machine starts to evaluate this state
 	override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
-        ((HostGamePlayController)Singleton<HostGamePlayController>.Instance).StartGame();
+        Singleton<HostGamePlayController>.Instance.StartGame();
         animator.SetBool("isGame", true);
 	}
 }
