@@ -58,7 +58,7 @@ public class ChatPanelManager : Singleton<ChatPanelManager>
     {
         currentChanel = _channel;
 
-        List<ChatHistoryData> ls = ClientParseChatHistoryController.Instance.GetChatHistoryDataByFriendId(_channel);
+        List<ChatHistoryData> ls = ClientParseChatHistoryController.Instance.GetChatHistoryDataByChannel(_channel);
         if (ls != null)
         {
             foreach (var item in ls)

@@ -18,7 +18,7 @@ public class ClientChatParseController : Singleton<ClientChatParseController> {
 	
 	private readonly string parseClassChat = "Chat";
 
-	public string GetChannelDataByFriendId(string _fid)
+	public string GetChannelByFriendId(string _fid)
 	{
 		if(friendIdToChannelDataDic.ContainsKey(_fid))
 			return friendIdToChannelDataDic[_fid].channel;

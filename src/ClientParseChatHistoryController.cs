@@ -38,9 +38,9 @@ public int GetNotiCountByChannel (string _channel) {
 	}
 	
 	/// <summary>
-	/// The key is a channel. Returns null if that channel has not been loaded.
+	/// Returns null if that channel has not been loaded.
 	/// </summary>
-	public List<ChatHistoryData> GetChatHistoryDataByFriendId (string _channel)
+	public List<ChatHistoryData> GetChatHistoryDataByChannel (string _channel)
 	{
 		if(channelToHistoryListDic.ContainsKey(_channel))
 			return channelToHistoryListDic[_channel];
@@ -128,7 +128,7 @@ public int GetNotiCountByChannel (string _channel) {
 		
 		Task<IEnumerable<ParseObject>> task = _query.FindAsync ();
 		while (!task.IsCompleted) yield return null;
-		// When the query fails, the channel gets no list, and GetChatHistoryDataByFriendId returns
+		// When the query fails, the channel gets no list, and GetChatHistoryDataByChannel returns
 		// null for it.
 		if (task.IsCanceled || task.IsFaulted) 
 			yield break;

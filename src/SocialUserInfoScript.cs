@@ -40,7 +40,7 @@ public class SocialUserInfoScript : MonoBehaviour
         else
         {
             chatBT.gameObject.SetActive(true);
-            channel = Singleton<ClientChatParseController>.Instance.GetChannelDataByFriendId(userInfo.id);
+            channel = Singleton<ClientChatParseController>.Instance.GetChannelByFriendId(userInfo.id);
             SetNoti();
         }
     }
@@ -84,7 +84,7 @@ public class SocialUserInfoScript : MonoBehaviour
 
     public void SetNoti()
     {
-        channel = Singleton<ClientChatParseController>.Instance.GetChannelDataByFriendId(userInfo.id);
+        channel = Singleton<ClientChatParseController>.Instance.GetChannelByFriendId(userInfo.id);
         int _cnt = Singleton<ClientParseChatHistoryController>.Instance.GetNotiCountByChannel(channel);
         if (_cnt > 0)
         {

@@ -183,7 +183,7 @@ public class PhoneTests : IDisposable
 		Assert.Equal(("02/3", "99+"), (Text("CarCount"), Text("MailNotiText")));
 		Assert.True(On("MailNoti") && On("car02") && !On("car01") && !On("Black"));
 		Assert.Equal(new Vector3(0, 5, -8), Find<Transform>("Door").localPosition);
-		Assert.Equal(100, ClientParseChatHistoryController.Instance.GetChatHistoryDataByFriendId(A + ":" + C).Count);
+		Assert.Equal(100, ClientParseChatHistoryController.Instance.GetChatHistoryDataByChannel(A + ":" + C).Count);
 
 		Tap("LeaderboardButton");
 		TestGame.RunUntil(() => On("TopFriendContent"));
