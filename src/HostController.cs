@@ -144,9 +144,9 @@ public class HostController : Singleton<HostController>
 	/// The first client in join order gets the race selection; this throws if no client is
 	/// connected.
 	/// </summary>
-	public void BroadCastShowSelectCar ()
+	public void BroadCastShowSelectRace ()
 	{
-		Debug.Log ("BroadCastShowSelectCar: " + clientDataList [0].uid);
+		Debug.Log ("BroadCastShowSelectRace: " + clientDataList [0].uid);
 		JSONObject j = new JSONObject (JSONObject.Type.OBJECT);
 		j.AddField ("uid", clientDataList [0].uid);
 		socket.Emit ("hostshowselectrace", j);

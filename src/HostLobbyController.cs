@@ -141,7 +141,7 @@ public class HostLobbyController : Singleton<HostLobbyController>
 		changeText = (countDownToPlayTime+" ");
 		isNeedCountDownToPlay = true;
 		isNeedCountDownToLeave = false;
-		HostController.Instance.BroadCastShowSelectCar();
+		HostController.Instance.BroadCastShowSelectRace();
 	}
 
 	void CloseCallback(SocketIOEvent e){
