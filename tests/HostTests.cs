@@ -1,4 +1,4 @@
-// Issue 6: the host's scenes as the player lays them out, socket peers playing the phones.
+// The host's scenes as the player lays them out, socket peers playing the phones.
 using System;
 using System.Globalization;
 using System.Linq;

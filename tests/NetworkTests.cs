@@ -1,4 +1,4 @@
-// Issue 3: the game's own Parse and socket controllers over the server stand-in.
+// The game's own Parse and socket controllers over the server stand-in.
 using System;
 using System.Collections.Generic;
 using System.Linq;
